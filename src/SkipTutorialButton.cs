@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SkipTutorialButton : MonoBehaviour
+{
+	public void SkipTutorial()
+	{
+		// Leaves the tutorial by fading to black and loading the Lobby scene.
+		Initiate.Fade("Lobby", Color.black, 1f, false);
+	}
+}
