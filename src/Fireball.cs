@@ -11,6 +11,16 @@ public class Fireball : Spell {
     [SerializeField]
     private float force = 200f;
 
+    /// <summary>
+    /// The second fireball is spawned with its catalyst ball's number as instantiation data.
+    /// </summary>
+    protected override void Awake() {
+        base.Awake();
+        if (photonView.instantiationData != null) {
+            catalystManager = GameManager.Instance.GetBallByNumber((int)photonView.instantiationData[0]).transform;
+        }
+    }
+
     protected override void Start() {
         base.Start();
         rgbd = GetComponent<Rigidbody>();

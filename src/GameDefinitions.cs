@@ -33,3 +33,17 @@ public enum CPUState
 	AIMING,
 	SHOOTING
 }
+
+/// <summary>
+/// GameManager's phases, in the order a turn goes through them; a new GameState starts in WAITING_PLAYERS.
+/// </summary>
+public enum GamePhase
+{
+	WAITING_PLAYERS,
+	PREPARE_BALLS,
+	WAIT_PLAYER_INPUT,
+	GAME,
+	WAIT_MASTER_RESPONSE,
+	LOAD_NEXT_TURN,
+	FINISH
+}

@@ -331,8 +331,11 @@ public class GameManager : MonoBehaviour
             {
                 // Before the groups are set, the first non-cue ball potted decides the shooter's
                 // group, even on a foul.
-                Ball ball = gameState.ballsPotedOnTurn.Find(b => !b.IsWhite());
-                SetPlayersBallType(ball.GetBallType());
+                if (!playerSetWasDefined)
+                {
+                    Ball ball = gameState.ballsPotedOnTurn.Find(b => !b.IsWhite());
+                    SetPlayersBallType(ball.GetBallType());
+                }
                 canMoveWhiteBall = true;
                 changePlayer = true;
             }

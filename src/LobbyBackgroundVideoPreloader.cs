@@ -13,6 +13,7 @@ public class LobbyBackgroundVideoPreloader : MonoBehaviour {
         // Includes inactive children, since the player may start disabled.
         video = GetComponentInChildren<VideoPlayer>(true);
         video.prepareCompleted += OnVideoLoaded;
+        SceneManager.sceneLoaded += OnSceneFinishedLoading;
     }
 
     private void Start() {

@@ -1,11 +1,7 @@
-using Telnorel.AnimatorUtilities;
-using Telnorel.Extensions;
-using Telnorel.UI;
 using PlayFab;
 using PlayFab.ClientModels;
 using System;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.Video;
@@ -43,6 +39,7 @@ public class MainCanvasManager : MonoBehaviour
         //Firebase analytics
         willActivatePlayerCouner = UnityEngine.Random.Range(1, 3) % 2 == 0;
         FirebaseAnalytics.SetUserProperty("PlayerCounterEnabled", willActivatePlayerCouner.ToString());
+        playersCounterFrame.gameObject.SetActive(willActivatePlayerCouner);
     }
 
     private void Update()

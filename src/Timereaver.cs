@@ -64,6 +64,10 @@ public class Timereaver : Spell {
 
         Vector3 offset = new Vector3(-0.7f, 0, -10);
 
+        // The button shows beside the cue ball during the owner's input phase.
+        cueBallButton.gameObject.SetActive(isWaitingInput && isMyTurn);
+        cueBallButton.transform.position = GameManager.Instance.GetWhiteBallPosition() + offset;
+
         // The input name depends on player order. For example, order 1 reads "Fire4[1]".
         if (cueBallButton.gameObject.activeSelf && Input.GetButtonDown("Fire4[" + GameManager.Instance.GetCurrentPlayer().order + "]")) {
             OnActivation();
