@@ -39,17 +39,20 @@ public static class Host
         Engine.Frame();
     }
 
-    /// <summary>Carries out one command line; false once the game quits.</summary>
+    /// <summary>Carries out one command line, printing what goes wrong; false once the game quits.</summary>
     public static bool Execute(string line)
     {
-        string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-        if (words.Length > 0)
-        {
-            try { Engine.Run(() => Command(words[0], words.Skip(1).ToArray())); }
-            catch (Exception e) { Console.WriteLine(e); }
-        }
+        try { Command(line); }
+        catch (Exception e) { Console.WriteLine(e.Message); }
         Debug.Flush();
         return !Engine.quitRequested;
+    }
+
+    /// <summary>Carries out one command line; a wrong command throws.</summary>
+    public static void Command(string line)
+    {
+        string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length > 0) Engine.Run(() => Command(words[0], words.Skip(1).ToArray()));
     }
 
     static float Number(string word) { return float.Parse(word, CultureInfo.InvariantCulture); }
