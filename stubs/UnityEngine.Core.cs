@@ -257,11 +257,9 @@ namespace UnityEngine
                 if (!c.owner || !c.owner.gameObject.activeInHierarchy) coroutines.Remove(c);
                 else if (c.resumeAt <= Time.time && !Step(c)) coroutines.Remove(c);
             }
-            StartPending();
-            Broadcast("FixedUpdate");
+            Tick("FixedUpdate");
             Physics.Step(Time.deltaTime);
-            StartPending();
-            Broadcast("Update");
+            Tick("Update");
             Input.EndFrame();
             foreach (var d in destroys.Where(d => d.at <= Time.time).ToList())
             {
@@ -329,10 +327,18 @@ namespace UnityEngine
                 .Where(b => b.awoken && b.enabled && !b.destroyed);
         }
 
-        /// <summary>Sends a message by name to every enabled behaviour of the active objects, as Photon and the loop do.</summary>
+        /// <summary>Start comes first; a behaviour switched off or destroyed by an earlier one is skipped.</summary>
+        static void Tick(string method)
+        {
+            StartPending();
+            foreach (MonoBehaviour b in Behaviours().ToList())
+                if (b.started && b.enabled && b.gameObject.activeInHierarchy && b) Send(b, method);
+        }
+
+        /// <summary>Sends a message by name to every enabled behaviour of the active objects, as Photon does.</summary>
         public static void Broadcast(string method, params object[] args)
         {
-            foreach (MonoBehaviour b in Behaviours().ToList()) if (b && (method != "Update" && method != "FixedUpdate" || b.started)) Send(b, method, args);
+            foreach (MonoBehaviour b in Behaviours().ToList()) Send(b, method, args);
         }
 
         /// <summary>Sends a message to each behaviour of an object.</summary>
