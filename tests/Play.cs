@@ -14,11 +14,17 @@ static class Play
     public static GameManager Game { get { return GameManager.Instance; } }
     public static GameState State { get { return GameManager.Instance.GetGameState(); } }
 
-    /// <summary>Starts the program and lets it reach the Lobby's menu.</summary>
-    public static void Start(params string[] args)
+    /// <summary>Starts the program as a new process would, the persistent root not yet made.</summary>
+    public static void Boot(params string[] args)
     {
         typeof(DDOL).GetField("activesDDOL", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
         Host.Start(args);
+    }
+
+    /// <summary>Starts the program and lets it reach the Lobby's menu.</summary>
+    public static void Start(params string[] args)
+    {
+        Boot(args);
         Run(3);
     }
 

@@ -10,8 +10,7 @@ public class StartTests
     [Fact]
     public void StartSignsInConnectsAndShowsTheMenuOnceTheVideoIsPrepared()
     {
-        typeof(DDOL).GetField("activesDDOL", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
-        Host.Start(new string[0]);
+        Boot();
         Run(0.5f);
         Assert.Equal(SceneNames.MENU, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.NotEmpty(PlayFabAuthenticator.Instance.playFabId);
