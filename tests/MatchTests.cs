@@ -11,13 +11,6 @@ using static Play;
 
 public class MatchTests
 {
-    static List<IMessage> Listen(string type)
-    {
-        List<IMessage> messages = new List<IMessage>();
-        MessageDispatcher.AddListener(type, messages.Add);
-        return messages;
-    }
-
     static PlayerController Player(int order) { return State.players.Single(p => p.order == order); }
 
     [Fact]
@@ -92,7 +85,7 @@ public class MatchTests
         Until(() => State.currentPlayer == 2 && State.phase == GamePhase.WAIT_PLAYER_INPUT);
         Vector3 white = Game.GetWhiteBallPosition();
         Until(() => State.phase == GamePhase.GAME, 20);
-        Assert.Equal(Ball(1), Assert.Single(aims, m => m.Sender == Player(2)).Data);
+        Assert.Equal(Ball(1), Assert.Single(aims, m => ReferenceEquals(m.Sender, Player(2))).Data);
         Run(0.5f);
         Assert.NotEqual(white, Game.GetWhiteBallPosition());
         UntilInput();

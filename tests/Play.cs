@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using com.ootii.Messages;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -70,6 +72,14 @@ static class Play
             FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
             if (f != null) return f.GetValue(target);
         }
+    }
+
+    /// <summary>The messages of a type sent from now on.</summary>
+    public static List<IMessage> Listen(string type)
+    {
+        List<IMessage> messages = new List<IMessage>();
+        MessageDispatcher.AddListener(type, messages.Add);
+        return messages;
     }
 
     public static Ball Ball(int number) { return Game.GetBallByNumber(number); }

@@ -34,8 +34,7 @@ public class SpellTests
         LineUp(1, 2, 3f);
         Vector3 hit = Ball(1).transform.position, side = hit + new Vector3(0.38f, -1.14f, 0);
         Ball(2).transform.position = side;
-        List<IMessage> cast = new List<IMessage>();
-        MessageDispatcher.AddListener(MessageTypes.SPELL_ACTIVATED, cast.Add);
+        List<IMessage> cast = Listen(MessageTypes.SPELL_ACTIVATED);
         Do("spells", "select 0", "tap 1", "power 1", "shoot");
         Until(() => cast.Count == 1, 2);
         Combustion spell = Assert.IsType<Combustion>(cast[0].Data);
