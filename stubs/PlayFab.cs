@@ -29,7 +29,7 @@ namespace PlayFab
 
         static void Answer<T>(string api, T result, Action<T> onSuccess, Action<PlayFabError> onError, PlayFabErrorCode? error = null, string message = null)
         {
-            if (error == null && signedIn == null && api != "LoginWithCustomID") { error = PlayFabErrorCode.NotAuthenticated; message = "Must be logged in to call this method"; }
+            if (error == null && signedIn == null) { error = PlayFabErrorCode.NotAuthenticated; message = "Must be logged in to call this method"; }
             if (error == null) Engine.Post(() => onSuccess(result));
             else Engine.Post(() => onError(new PlayFabError { ApiEndpoint = "/Client/" + api, Error = error.Value, ErrorMessage = message }));
         }
