@@ -20,6 +20,7 @@ public static class Host
   button NAME        press an input button for the next frame (Fire4[1])
   aim DEGREES        turn the cue of the player in turn (0 points right, counter-clockwise)
   power X            drag the cue to power X, 0 to 1
+  spin X Y           set the spin of the shot, each -1 to 1
   shoot              release the cue
   place X Y          drag the cue ball to X Y (ball in hand)
   tap N              tap ball N
@@ -78,6 +79,7 @@ public static class Host
                 Player().OnBeginCueSliderDrag();
                 Player().SetIntensityInput(Number(args[0]));
                 break;
+            case "spin": Player().SetSpinInput(new Vector2(Number(args[0]), Number(args[1].Split(' ')[0]))); break;
             case "shoot": Player().OnEndCueSliderDrag(); break;
             case "place":
                 Input.mousePosition = new Vector3(Number(args[0]), Number(args[1].Split(' ')[0]), 0);

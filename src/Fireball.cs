@@ -12,12 +12,14 @@ public class Fireball : Spell {
     private float force = 200f;
 
     /// <summary>
-    /// The second fireball is spawned with its catalyst ball's number as instantiation data.
+    /// The second fireball is spawned with its catalyst ball's number as instantiation data, and is
+    /// the player in turn's, as the first one.
     /// </summary>
     protected override void Awake() {
         base.Awake();
         if (photonView.instantiationData != null) {
             catalystManager = GameManager.Instance.GetBallByNumber((int)photonView.instantiationData[0]).transform;
+            SetPlayerSide(GameManager.Instance.GetCurrentPlayer().order);
         }
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's physics: a plain sphere world, not a physics engine. Bodies move by their
 // velocity and slow by drag; spheres that begin to overlap raise OnTriggerEnter or OnCollisionEnter and
-// solid ones bounce elastically (a body frozen by its constraints acts as a wall). No gravity, no cushions.
+// solid ones bounce elastically (a body frozen by its constraints acts as a wall). Axis-aligned boxes (the
+// table's cushions) are walls that moving spheres bounce off. No gravity.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -71,6 +72,19 @@ namespace UnityEngine
         internal float worldRadius { get { return radius * transform.localScale.x; } }
     }
 
+    /// <summary>An axis-aligned box around its transform's position plus center; it does not turn.</summary>
+    public class BoxCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
+
+        internal Vector3 Closest(Vector3 p)
+        {
+            Vector3 c = transform.position + center, h = size / 2;
+            return new Vector3(Mathf.Clamp(p.x, c.x - h.x, c.x + h.x), Mathf.Clamp(p.y, c.y - h.y, c.y + h.y), Mathf.Clamp(p.z, c.z - h.z, c.z + h.z));
+        }
+    }
+
     public class Collision
     {
         public Collider collider { get; internal set; }
@@ -90,12 +104,14 @@ namespace UnityEngine
     public static class Physics
     {
         const int Substeps = 4;
-        static HashSet<(SphereCollider, SphereCollider)> touching = new HashSet<(SphereCollider, SphereCollider)>();
+        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        static List<SphereCollider> Spheres(int layerMask)
+        static List<SphereCollider> Spheres(int layerMask) { return Colliders<SphereCollider>(layerMask); }
+
+        static List<T> Colliders<T>(int layerMask) where T : Collider
         {
             return Engine.live.Where(g => !g.destroyed && g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0)
-                .SelectMany(g => g.components.OfType<SphereCollider>()).Where(c => c.enabled).ToList();
+                .SelectMany(g => g.components.OfType<T>()).Where(c => c.enabled).ToList();
         }
 
         internal static void Step(float dt)
@@ -105,21 +121,33 @@ namespace UnityEngine
                 foreach (Rigidbody body in Engine.live.Where(g => g.activeInHierarchy && !g.destroyed).SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
                     body.Move(dt / Substeps);
                 List<SphereCollider> spheres = Spheres(-1);
-                HashSet<(SphereCollider, SphereCollider)> now = new HashSet<(SphereCollider, SphereCollider)>();
+                List<BoxCollider> boxes = Colliders<BoxCollider>(-1);
+                HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
                 for (int i = 0; i < spheres.Count; i++)
+                {
+                    SphereCollider a = spheres[i];
                     for (int j = i + 1; j < spheres.Count; j++)
                     {
-                        SphereCollider a = spheres[i], b = spheres[j];
+                        SphereCollider b = spheres[j];
                         if (a.gameObject == b.gameObject || (!a.attachedRigidbody && !b.attachedRigidbody)) continue;
                         if (Vector3.Distance(a.transform.position, b.transform.position) >= a.worldRadius + b.worldRadius - 1e-4f) continue;
                         now.Add((a, b));
-                        if (!touching.Contains((a, b))) Touch(a, b);
+                        if (!touching.Contains((a, b))) Touch(a, b, b.transform.position - a.transform.position);
                     }
+                    foreach (BoxCollider box in boxes)
+                    {
+                        Vector3 toBox = box.Closest(a.transform.position) - a.transform.position;
+                        if (!a.attachedRigidbody || toBox.magnitude >= a.worldRadius - 1e-4f) continue;
+                        now.Add((a, box));
+                        if (!touching.Contains((a, box))) Touch(a, box, toBox);
+                    }
+                }
                 touching = now;
             }
         }
 
-        static void Touch(SphereCollider a, SphereCollider b)
+        /// <summary>Sends the messages of a new contact; solid colliders bounce along n, from a towards b.</summary>
+        static void Touch(Collider a, Collider b, Vector3 n)
         {
             if (a.isTrigger || b.isTrigger)
             {
@@ -127,7 +155,7 @@ namespace UnityEngine
                 Engine.SendToObject(b.gameObject, "OnTriggerEnter", a);
                 return;
             }
-            Bounce(a.attachedRigidbody, b.attachedRigidbody, (b.transform.position - a.transform.position).normalized);
+            Bounce(a.attachedRigidbody, b.attachedRigidbody, n.normalized);
             Engine.SendToObject(a.gameObject, "OnCollisionEnter", new Collision { collider = b });
             Engine.SendToObject(b.gameObject, "OnCollisionEnter", new Collision { collider = a });
         }

@@ -39,6 +39,20 @@ public class MatchTests
     }
 
     [Fact]
+    public void ABallShotWithSpinAtACushionComesBackAndPlaysTheBumperSound()
+    {
+        LocalMatch();
+        Park();
+        AudioSource bumper = (AudioSource)Get(Ball(0), "hitBumperAudio");
+        Do("aim 180", "spin 0.5 0", "power 0.5", "shoot");
+        Assert.NotEqual(Vector3.zero, Ball(0).GetComponent<Rigidbody>().angularVelocity);
+        Assert.False(bumper.isPlaying);
+        Until(() => Ball(0).GetComponent<Rigidbody>().velocity.x > 0, 3);
+        Assert.True(bumper.isPlaying);
+        Assert.InRange(Game.GetWhiteBallPosition().x, -9f, -8.5f);
+    }
+
+    [Fact]
     public void PottingSetsTheGroupsAndKeepsTheTurnAFoulOrTheClockPassesIt()
     {
         LocalMatch();

@@ -56,6 +56,7 @@ public class SpellTests
         LineUp(1, 2, 3f);
         Do("spells", "select 2", "tap 1", "power 1", "shoot");
         Until(() => State.spells.Count == 2, 2);
+        Assert.All(State.spells, s => Assert.Equal(1, s.playerSide));
         float cast = Time.time;
         Run(0.1f);
         Vector3[] v = State.spells.Select(s => s.GetComponent<Rigidbody>().velocity).ToArray();
