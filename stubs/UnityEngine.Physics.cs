@@ -134,10 +134,11 @@ namespace UnityEngine
                         now.Add((a, b));
                         if (!touching.Contains((a, b))) Touch(a, b, b.transform.position - a.transform.position);
                     }
+                    if (!a.attachedRigidbody) continue;
                     foreach (BoxCollider box in boxes)
                     {
                         Vector3 toBox = box.Closest(a.transform.position) - a.transform.position;
-                        if (!a.attachedRigidbody || toBox.magnitude >= a.worldRadius - 1e-4f) continue;
+                        if (toBox.magnitude >= a.worldRadius - 1e-4f) continue;
                         now.Add((a, box));
                         if (!touching.Contains((a, box))) Touch(a, box, toBox);
                     }
