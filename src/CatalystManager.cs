@@ -58,16 +58,17 @@ public class CatalystManager : MonoBehaviour {
         Catalyst c = GetActivatedCatalyst();
         if (photonView.isMine && c) {
             // The owner allocates the view id and sends it so the spell has the same PhotonView id
-            // on every client. AllBuffered lets late joiners create it too.
+            // on every client. AllBuffered lets late joiners create it too, from the sent type, as
+            // they have no catalyst child.
             int id = PhotonNetwork.AllocateViewID();
             int playerSide = GameManager.Instance.GetCurrentPlayer().order;
-            photonView.RPC("RPC_InstantiateSpell", PhotonTargets.AllBuffered, id, playerSide);
+            photonView.RPC("RPC_InstantiateSpell", PhotonTargets.AllBuffered, id, playerSide, c.GetCatalystType());
         }
     }
 
     [PunRPC]
-    void RPC_InstantiateSpell(int spellId, int playerSide) {
-        Catalyst c = GetActivatedCatalyst();
+    void RPC_InstantiateSpell(int spellId, int playerSide, CatalystType catalystType) {
+        Catalyst c = catalystsPrefabs.Find(p => p.GetCatalystType() == catalystType);
         GameObject instance = Instantiate(c.GetSpellPrefab(), transform.position, Quaternion.identity);
 
         Spell s = instance.GetComponent<Spell>();

@@ -189,5 +189,9 @@ public class SpellTests
         Assert.Equal(BallType.SOLID, Ball(0).GetFirstBallTouchedType());
         Assert.Single(State.spells);
         Assert.Equal(SHADOW, CatalystOn(1));
+
+        // A late joiner's ball has no catalyst when the buffered spell RPC comes.
+        Ball(4).GetComponent<PhotonView>().RPC("RPC_InstantiateSpell", PhotonTargets.All, PhotonNetwork.AllocateViewID(), 2, COMBUSTION);
+        Assert.Equal(2, Assert.Single(Object.FindObjectsOfType<Combustion>()).playerSide);
     }
 }
