@@ -59,6 +59,11 @@ public class Freeze : Spell {
         // type, any unpotted ball can be picked.
         if (isSelectingColors) {
             balls = GameManager.Instance.GetGameState().balls.FindAll(b => !b.isPoted && b.GetBallType() == currentPlayerBallType);
+            // A group potted out on a shot that left the type unchanged (a scratch) leaves the 8 as
+            // the player's ball.
+            if (balls.Count == 0) {
+                balls = GameManager.Instance.GetGameState().balls.FindAll(b => !b.isPoted && b.IsBall8());
+            }
         } else {
             balls = GameManager.Instance.GetGameState().balls.FindAll(b => !b.isPoted);
         }

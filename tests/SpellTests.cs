@@ -117,6 +117,14 @@ public class SpellTests
         Do("power 1", "shoot", "run 1");
         Assert.Equal(frozen, Ball(9).transform.position);
         Assert.NotEqual(BallType.NONE, Ball(0).GetFirstBallTouchedType());
+
+        // A group potted out on a scratch keeps its type, and the 8 is then the ball to freeze.
+        UntilInput();
+        Current.playerBallType = BallType.SOLID;
+        foreach (Ball b in State.balls.FindAll(b => b.GetBallType() == BallType.SOLID)) b.Set("_isPoted", true);
+        Ball(8).GetComponent<PhotonView>().RPC("RPC_InstantiateSpell", PhotonTargets.All, PhotonNetwork.AllocateViewID(), 3 - State.currentPlayer, FREEZE);
+        Run(0.1f);
+        Assert.Equal(Ball(8).GetComponent<BallMovement>(), State.spells.OfType<Freeze>().Last().selectedBall);
     }
 
     [Fact]
