@@ -131,7 +131,7 @@ public class CPUController : MonoBehaviour
         Debug.Log(bestTarget);
         Debug.Log(ball.number);
 
-	    float ballRadius = ball.GetComponent<SphereCollider>().radius;
+	    float ballRadius = ball.GetComponent<SphereCollider>().radius * ball.transform.localScale.x;
 	    float whiteBallRadius = 2*ballRadius;
 
 	    Vector3 pocketTransformPos = bestTarget.transform.position;

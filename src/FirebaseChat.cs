@@ -120,6 +120,11 @@ public class FirebaseChat : MonoBehaviour
         showChat = true;
     }
 
+    private void OnDestroy()
+    {
+        if (roomMessagesRef != null) roomMessagesRef.ChildAdded -= HandleChildAdded;
+    }
+
     public void OnClick_HideChat()
     {
         showChat = false;
@@ -186,7 +191,7 @@ public class FirebaseChat : MonoBehaviour
         message.userId = PlayFabAuthenticator.Instance.playFabId;
         message.name = PlayFabAuthenticator.Instance.playFabDisplayName;
         message.message = content;
-        message.timestamp = DateTime.Now;
+        message.timestamp = DateTime.UtcNow;
 
         roomMessagesRef.Push().SetRawJsonValueAsync(message.ToJson()).ContinueWith(task => {
             if (task.IsFaulted)
