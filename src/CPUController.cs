@@ -55,7 +55,10 @@ public class CPUController : MonoBehaviour
 
         if (playerController.GetPlayerBallType() != BallType.NONE)
         {
-            collidableBalls = GameManager.Instance.GetBallsByType(playerController.GetPlayerBallType());
+            // Potted balls are left out, as below. A group potted out on a shot that left the type
+            // unchanged (a scratch) leaves the 8 as the target.
+            collidableBalls = GameManager.Instance.GetBallsByType(playerController.GetPlayerBallType()).FindAll(b => b.isActive);
+            if (collidableBalls.Count == 0) collidableBalls = GameManager.Instance.GetBallsByType(BallType.BALL8);
         }
         else
         {

@@ -97,6 +97,9 @@ public class MatchTests
         Until(() => Game && State.players.Count == 2);
         List<IMessage> aims = Listen(MessageTypes.AIMING_BALL);
         Until(() => State.currentPlayer == 2 && State.phase == GamePhase.WAIT_PLAYER_INPUT);
+        // With groups, a potted ball of its own on a rail beside the table, nearer than ball 1, is not aimed at.
+        Player(2).playerBallType = BallType.SOLID;
+        Ball(2).Set("_isPoted", true).Set("active", false).transform.position = new Vector3(0, 6, 0);
         Vector3 white = Game.GetWhiteBallPosition();
         Until(() => State.phase == GamePhase.GAME, 20);
         Assert.Equal(Ball(1), Assert.Single(aims, m => ReferenceEquals(m.Sender, Player(2))).Data);
