@@ -64,7 +64,6 @@ public class GameManager : MonoBehaviour
             if (isTutorial)
             {
                 GameObject tutBallGO = PhotonNetwork.Instantiate(Path.Combine("Prefabs", "Ball"), tutorialBallPos, Quaternion.identity, 0, new object[] { 1 });
-                Ball ball = tutBallGO.GetComponent<Ball>();
                 // Sleeping the rigidbody keeps a freshly placed ball from drifting before the
                 // first shot.
                 tutBallGO.GetComponent<Rigidbody>().Sleep();
@@ -73,7 +72,7 @@ public class GameManager : MonoBehaviour
             {
                 // Numbers run from 1 to 15 in rack order, so the ball numbering depends on the row
                 // and column order of these loops.
-                int repeat = 1;
+                int ballNumber = 1;
                 for (int row = 0; row <= 4; row++)
                 {
                     for (int col = 0; col <= row; col++)
@@ -83,10 +82,9 @@ public class GameManager : MonoBehaviour
                         // row 2 spans -2r, 0 and +2r.
                         Vector3 displace = new Vector3(row * 2 * realBallRadius * 0.87f, col * 2 * realBallRadius - (row) * realBallRadius, 0);
                         var position = displace + triangleStartPoint;
-                        GameObject ballGo = PhotonNetwork.Instantiate(Path.Combine("Prefabs", "Ball"), ajustPerfection + position, Quaternion.identity, 0, new object[] { repeat });
-                        Ball ball = ballGo.GetComponent<Ball>();
+                        GameObject ballGo = PhotonNetwork.Instantiate(Path.Combine("Prefabs", "Ball"), ajustPerfection + position, Quaternion.identity, 0, new object[] { ballNumber });
                         ballGo.GetComponent<Rigidbody>().Sleep();
-                        repeat++;
+                        ballNumber++;
                     }
                 }
             }
@@ -119,9 +117,9 @@ public class GameManager : MonoBehaviour
                 }
                 break;
             case GamePhase.PREPARE_BALLS:
-                bool balls = (gameState.balls.FindAll(b => b.IsReady())).Count == gameState.balls.Count;
-                bool pck = (pockets.FindAll(p => p.isInitializing)).Count <= 0;
-                if (balls && pck)
+                bool allBallsReady = (gameState.balls.FindAll(b => b.IsReady())).Count == gameState.balls.Count;
+                bool noPocketInitializing = (pockets.FindAll(p => p.isInitializing)).Count <= 0;
+                if (allBallsReady && noPocketInitializing)
                 {
                     ChangeGamePhase(GamePhase.WAIT_PLAYER_INPUT);
                 }
@@ -144,11 +142,11 @@ public class GameManager : MonoBehaviour
                     break;
                 }
                 bool noBallIsMoving = (gameState.balls.FindAll(b => b.IsMoving() && b.isActive && !b.isPoted)).Count <= 0;
-                // Despite its name, this is true while some ball is still dropping into a pocket,
-                // so the turn ends only when it is false.
-                bool noBallIsBeingPoted = (gameState.balls.FindAll(b => b.isBeingPoted)).Count > 0;
+                // True while some ball is still dropping into a pocket, so the turn ends only when
+                // it is false.
+                bool someBallIsBeingPoted = (gameState.balls.FindAll(b => b.isBeingPoted)).Count > 0;
                 bool noSpellActive = (gameState.spells.FindAll(s => s.isGamePhaseSpell)).Count <= 0;
-                if (noBallIsMoving && !noBallIsBeingPoted && noSpellActive)
+                if (noBallIsMoving && !someBallIsBeingPoted && noSpellActive)
                 {
                     // Sent to all clients so both enter LOAD_NEXT_TURN, while only the shooter
                     // judges the result.
@@ -260,14 +258,14 @@ public class GameManager : MonoBehaviour
             StartCoroutine(b.InitializeBall());
         });
 
-        CatalystType[] novelties = new CatalystType[5] { CatalystType.FREEZE, CatalystType.BLIND, CatalystType.BLOCK_POCKET, CatalystType.SHADOW, CatalystType.LIGHTINING };
+        CatalystType[] pocketPowerUps = new CatalystType[5] { CatalystType.FREEZE, CatalystType.BLIND, CatalystType.BLOCK_POCKET, CatalystType.SHADOW, CatalystType.LIGHTINING };
         List<int> pocketOptions = new List<int> { 0, 1, 2, 3, 4, 5 };
         List<CatalystType> selectedCatalystTypes = new List<CatalystType>();
         List<int> selectedPockets = new List<int>();
 
         for (int i = 0, qtd = 3; i < qtd; i++)
         {
-            selectedCatalystTypes.Add(novelties[UnityEngine.Random.Range(0, novelties.Length)]);
+            selectedCatalystTypes.Add(pocketPowerUps[UnityEngine.Random.Range(0, pocketPowerUps.Length)]);
         }
 
         selectedCatalystTypes.ForEach(sct =>
@@ -603,7 +601,6 @@ public class GameManager : MonoBehaviour
         {
             // Power-up balls use numbers 2 to 4; number 1 is the tutorial's single target ball.
             GameObject tutBallGO = PhotonNetwork.Instantiate(Path.Combine("Prefabs", "Ball"), tutorialSpellBallPos[i], Quaternion.identity, 0, new object[] { i + 2 });
-            Ball ball = tutBallGO.GetComponent<Ball>();
             tutBallGO.GetComponent<Rigidbody>().WakeUp();
         }
     }
@@ -613,23 +610,22 @@ public class GameManager : MonoBehaviour
         Debug.Log("Creating player");
         //Instantiate player controller
         int id = PhotonNetwork.player.ID;
-        string name = playFabDisplayName;
         string playerPlayfabId = PlayFabAuthenticator.Instance.playFabId;
-        GameObject newPlayerObj = PhotonNetwork.Instantiate(Path.Combine("Prefabs", "Player"), Vector3.zero, Quaternion.identity, 0, new object[] { id, name, order, playerPlayfabId, isCPU });
+        PhotonNetwork.Instantiate(Path.Combine("Prefabs", "Player"), Vector3.zero, Quaternion.identity, 0, new object[] { id, playFabDisplayName, order, playerPlayfabId, isCPU });
     }
 
     [PunRPC]
     public void RPC_InstantiatePlayer(int playerPhotonId, string playerName, int order, string playerPlayfabId)
     {
         // The player is created locally, given a fresh view ID and handed to its Photon owner.
-        var lerpedPlayer = Instantiate(playerPrefab, Vector3.zero, UnityEngine.Quaternion.identity);
-        lerpedPlayer.SetOrder(order);
-        lerpedPlayer.SetId(playerPhotonId);
-        lerpedPlayer.SetPlayFabId(playerPlayfabId);
-        lerpedPlayer.SetName(playerName);
-        lerpedPlayer.GetComponent<PhotonView>().viewID = PhotonNetwork.AllocateViewID();
-        lerpedPlayer.GetComponent<PhotonView>().TransferOwnership(playerPhotonId);
-        AddPlayer(lerpedPlayer);
+        var newPlayer = Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
+        newPlayer.SetOrder(order);
+        newPlayer.SetId(playerPhotonId);
+        newPlayer.SetPlayFabId(playerPlayfabId);
+        newPlayer.SetName(playerName);
+        newPlayer.GetComponent<PhotonView>().viewID = PhotonNetwork.AllocateViewID();
+        newPlayer.GetComponent<PhotonView>().TransferOwnership(playerPhotonId);
+        AddPlayer(newPlayer);
     }
 
 }
