@@ -195,9 +195,9 @@ public class Ball : MonoBehaviour
 
     #region RPCs
     [PunRPC]
-    void RPC_SetFirstBallTouchedType(BallType fbtt)
+    void RPC_SetFirstBallTouchedType(BallType ballType)
     {
-        firstBallTouchedType = fbtt;
+        firstBallTouchedType = ballType;
     }
 
     [PunRPC]

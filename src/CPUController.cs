@@ -118,9 +118,9 @@ public class CPUController : MonoBehaviour
 
         allPockets.ForEach(p =>
         {
-            var isPocketBehindBall = Quaternion.FromToRotation(whiteBallPos - ballPos, p.transform.position - ballPos).eulerAngles.z;
+            var pocketAngle = Quaternion.FromToRotation(whiteBallPos - ballPos, p.transform.position - ballPos).eulerAngles.z;
 
-            if (isPocketBehindBall < 230 && isPocketBehindBall > 130)
+            if (pocketAngle < 230 && pocketAngle > 130)
             {
                 bestTarget = p;
             }
@@ -135,13 +135,13 @@ public class CPUController : MonoBehaviour
         Debug.Log(ball.number);
 
 	    float ballRadius = ball.GetComponent<SphereCollider>().radius * ball.transform.localScale.x;
-	    float whiteBallRadius = 2*ballRadius;
+	    float ballDiameter = 2*ballRadius;
 
 	    Vector3 pocketTransformPos = bestTarget.transform.position;
 	    Vector3 ballTransformPos = ball.transform.position;
 
 	    Vector3 distance = ballTransformPos - pocketTransformPos;
-	    Vector3 scaledVec = distance * ((distance.magnitude + whiteBallRadius)/distance.magnitude);
+	    Vector3 scaledVec = distance * ((distance.magnitude + ballDiameter)/distance.magnitude);
 	    Vector3 whiteTargetPos = scaledVec + pocketTransformPos;
 
 	    return whiteTargetPos;

@@ -30,10 +30,10 @@ public class Fireball : Spell {
         Ball catalystBall = catalystManager.GetComponent<Ball>();
 
         if (photonView.isMine) {
-            Ball selectedBall = GameManager.Instance.GetBallByNumber(0);
+            Ball whiteBall = GameManager.Instance.GetBallByNumber(0);
 
             // Direction from the cue ball (number 0) to the catalyst ball.
-            Vector3 projectionDirection = catalystBall.transform.position - selectedBall.transform.position;
+            Vector3 projectionDirection = catalystBall.transform.position - whiteBall.transform.position;
             projectionDirection.z = catalystBall.transform.position.z;
 
             // Rotating by +30 and -30 degrees around z gives two launch paths 60 degrees apart. z
@@ -49,7 +49,7 @@ public class Fireball : Spell {
                 ActivateEnchant(catalystBall.transform.position);
                 transform.position = catalystBall.transform.position + up;
                 rgbd.AddForce(up.normalized * force);
-                GameObject fireball = PhotonNetwork.Instantiate(Path.Combine("Prefabs", fireballPath), catalystBall.transform.position,
+                PhotonNetwork.Instantiate(Path.Combine("Prefabs", fireballPath), catalystBall.transform.position,
                     Quaternion.identity, 0, new object[] { catalystBall.number }
                 );
             } else {

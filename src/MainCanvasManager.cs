@@ -121,16 +121,16 @@ public class MainCanvasManager : MonoBehaviour
 
     private void OnGetFriendId(GetAccountInfoResult result)
     {
-        string roomId = PlayFabAuthenticator.Instance.playFabId;
+        string playerId = PlayFabAuthenticator.Instance.playFabId;
         string friendId = result.AccountInfo.PlayFabId;
         // The room name combines both PlayFab IDs, so the friend can build the same name from the
         // IDs that NotifyFriend sends.
-        string combinedRoom = roomId + "vs" + friendId;
+        string combinedRoom = playerId + "vs" + friendId;
         PlayerNetwork.Instance.CreateRoom(combinedRoom, SceneNames.GAME, false, false, false);
         ExecuteCloudScriptRequest request = new ExecuteCloudScriptRequest
         {
             FunctionName = "NotifyFriend",//The name of the cloudscript
-            FunctionParameter = new { friendId = result.AccountInfo.PlayFabId, yourId = roomId },//The info I want to pass to the cloud script
+            FunctionParameter = new { friendId = result.AccountInfo.PlayFabId, yourId = playerId },//The info I want to pass to the cloud script
         };
         PlayFabClientAPI.ExecuteCloudScript(request, executeResult => {
             Debug.Log(executeResult);

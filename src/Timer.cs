@@ -18,15 +18,15 @@ public class Timer : MonoBehaviour
 	{
 		if (GameManager.Instance)
 		{
-			float num = GameManager.Instance.GetTimeRemaining() / GameManager.Instance.turnTime;
-			this.timerBar.fillAmount = num;
+			float remainingFraction = GameManager.Instance.GetTimeRemaining() / GameManager.Instance.turnTime;
+			this.timerBar.fillAmount = remainingFraction;
 			// Ticks in the last 30% of the turn, e.g. 6 left of 20; the isPlaying checks prevent
 			// per-frame restarts.
-			if (num <= 0.3 && !this.clockAudio.isPlaying)
+			if (remainingFraction <= 0.3 && !this.clockAudio.isPlaying)
 			{
 				this.clockAudio.Play();
 			}
-			else if (num > 0.3 && this.clockAudio.isPlaying)
+			else if (remainingFraction > 0.3 && this.clockAudio.isPlaying)
 			{
 				this.clockAudio.Stop();
 			}
