@@ -69,7 +69,7 @@ public class PlayerUI : MonoBehaviour
 			int order = GameManager.Instance.GetMyPlayer().order;
 			int? winner = GameManager.Instance.GetGameState().winner;
 			// A null winner counts as a loss.
-			if (order == winner.GetValueOrDefault() && winner != null)
+			if (winner == order)
 			{
 				this.finishGameMessage.sprite = this.youWinSprite;
 				this.finishGameMessage.gameObject.SetActive(true);

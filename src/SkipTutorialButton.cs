@@ -6,6 +6,6 @@ public class SkipTutorialButton : MonoBehaviour
 	public void SkipTutorial()
 	{
 		// Leaves the tutorial by fading to black and loading the Lobby scene.
-		Initiate.Fade("Lobby", Color.black, 1f, false);
+		Initiate.Fade(SceneNames.MENU, Color.black, 1f, false);
 	}
 }

@@ -25,7 +25,7 @@ public class Timereaver : Spell {
         canvas = GetComponent<Canvas>();
         audioSrc = GetComponent<AudioSource>();
         var buttonInstance = Instantiate(
-            buttonPrefab.gameObject, Vector3.zero,
+            buttonPrefab, Vector3.zero,
             buttonPrefab.transform.rotation, transform
         );
         cueBallButton = buttonInstance.GetComponent<Button>();
