@@ -60,7 +60,7 @@ public class FirebaseChat : MonoBehaviour
 
     public void Start()
     {
-        FirebaseEditorExtensions.SetEditorDatabaseUrl(FirebaseApp.DefaultInstance, "https://game-chat.example/");
+        FirebaseApp.DefaultInstance.SetEditorDatabaseUrl("https://game-chat.example/");
     }
 
     public void OnClick_ActivateChat()
